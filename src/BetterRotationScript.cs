@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class BetterRotationScript : MonoBehaviour
+{
+    public float degreesPerSecond = 120f;
+
+    private void Start()
+    {
+    }
+
+    private void Update()
+    {
+        // Scaled by deltaTime so the speed holds at any frame rate: 120 gives one full turn every
+        // 3 seconds.
+        base.transform.Rotate(Vector3.up, this.degreesPerSecond * Time.deltaTime);
+    }
+}
