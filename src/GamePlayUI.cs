@@ -110,7 +110,7 @@ public class GamePlayUI : MonoBehaviour
         }
 
         infoBox.alpha = 1;
-        infoBox.GetComponentInChildren<Text>().color = Color.white;
+        infoBox.GetComponentInChildren<Text>(true).color = Color.white;
         infoBox.gameObject.SetActive(true);
     }
 
@@ -159,9 +159,9 @@ public class GamePlayUI : MonoBehaviour
     }
 
     IEnumerator RedInfoBoxAnim() {
-        infoBox.GetComponentInChildren<Text>().color = Color.red;
+        infoBox.GetComponentInChildren<Text>(true).color = Color.red;
         yield return new WaitForSeconds(2);
-        infoBox.GetComponentInChildren<Text>().color = Color.white;
+        infoBox.GetComponentInChildren<Text>(true).color = Color.white;
     }
     
     public void ShowLabel(string label) {
