@@ -115,8 +115,10 @@ public class FlowTests : Game
         Assert.Equal(new[] { 3, 3 }, Ps.ps.Select(p => p.lives));
         Assert.Equal(2, Ps.ps.Count);
         Until(() => Gc.shootStatus == GameController.ShootStatus.Bang, 10);
+        Assert.True(Camera.main.fieldOfView < 60);
         Do("press Pause", "press EndGame");
         Shown(ScreenID.MainMenu);
+        Assert.Equal(60f, Camera.main.fieldOfView);
         Assert.Contains("Analytics: Multiplayer.Ended PlayersCount=2, RoundNumber=2\n", Out.ToString());
     }
 
@@ -165,6 +167,8 @@ public class FlowTests : Game
         Do("press Training", "key JoystickButton0");
         Shown(ScreenID.ConnectPopUp);
         Assert.Empty(Ps.ps);
+        Do("press Back");
+        Shown(ScreenID.MainMenu);
         Start(RuntimePlatform.tvOS);
         Do("press Training", "key JoystickButton0");
         Shown(ScreenID.SingleplayerUI);

@@ -66,6 +66,38 @@ public class PhoneTests : Game
         Assert.Matches(@"^\d+<size=20>\.\d{3}</size><size=18>ms</size>$", phone.pUI.timeLabel.text);
     }
 
+    [Fact]
+    public void HostDroppingPhoneShowsPopUp()
+    {
+        Start();
+        Do("press Remote");
+        Until(() => Ui<HostListUI>().layoutUI.GetComponentsInChildren<Text>().Length > 0, 5, true);
+        Do("press " + Environment.MachineName);
+        Until(() => GlobalController.instance.inputIds.Count == 1, 5, true);
+        GlobalController.instance.RemoteHostInstance().disconnectAllClients();
+        Until(() => Cur.screenID == ScreenID.PopUp, 5, true);
+        var msg = Ui<PopUpUI>().msg;
+        Assert.NotEqual("", msg.text);
+        Assert.True(Active(Ui<HostListUI>()));
+        Do("press OK");
+        Shown(ScreenID.HostList);
+        Assert.Equal("", msg.text);
+    }
+
+    [Fact]
+    public void LobbyBackDisconnectsPhones()
+    {
+        Start();
+        Do("press Multiplayer");
+        var phone = new Phone();
+        new RemoteClient(phone).connect(Host());
+        Until(() => Ps.ps.Count == 1 && phone.data == Ps.ps[0].NameIDE, 5, true);
+        Do("press Back");
+        Shown(ScreenID.MainMenu);
+        Until(() => phone.ended && GlobalController.instance.inputIds.Count == 0, 5, true);
+        Assert.Empty(Ps.ps);
+    }
+
     class Phone : IRemoteClientListener
     {
         public volatile bool ended;
