@@ -33,12 +33,13 @@ public class CameraOperator : MonoBehaviour {
         Camera cam = Camera.main;
         float startFieldOfView = cam.fieldOfView;
         float t = 0;
-        // Clamp01 makes the lerp hit the target exactly once t reaches duration, so this equality
-        // test ends the loop.
-        while (cam.fieldOfView != targetFieldOfView) {
+        // The lerp may end a rounding step off the target, so the loop runs on time and the
+        // target is set exactly after it.
+        while (t < duration) {
             cam.fieldOfView = Mathf.Lerp(startFieldOfView, targetFieldOfView, Mathf.Clamp01(t / duration));
             yield return new WaitForFixedUpdate();
             t += Time.deltaTime;
         }
+        cam.fieldOfView = targetFieldOfView;
     }
 }

@@ -199,7 +199,7 @@ public class GamePlayUI : MonoBehaviour
         float t = 0;
 
         while (label.color.a > 0) {
-            tmp.a = Mathf.Lerp(c.a, 0, Mathf.Clamp01((t / duration)));
+            tmp.a = Mathf.Lerp(1, 0, Mathf.Clamp01((t / duration)));
             label.color = tmp;
             yield return null;
             t += Time.deltaTime;

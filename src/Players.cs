@@ -23,8 +23,8 @@ public class Players : MonoBehaviour {
 	public void Reset(){
 		psToRemove.Clear();
 		pfbsCopy = new List<Transform>(pfbs);
-        // The random comparison shuffles the templates, so pfbsCopy[0] is also a random character.
-        pfbsCopy.Sort((x, y) => UnityEngine.Random.value < 0.5f ? -1 : 1);
+        // A random key for each template shuffles them, so pfbsCopy[0] is also a random character.
+        pfbsCopy = pfbsCopy.OrderBy(x => UnityEngine.Random.value).ToList();
 
 		ps.Clear();
 		foreach(Player p in GetComponentsInChildren<Player>(true)){
@@ -57,6 +57,10 @@ public class Players : MonoBehaviour {
         foreach (Player p in aiPs)
         {
             ps.Remove(p);
+            // The template goes back to pfbsCopy, as in RemovePlayersToRemove, and the object
+            // leaves the scene.
+            pfbsCopy.Add(pfbs.Find(t => (t.gameObject.name + "(Clone)") == p.gameObject.name));
+            DestroyImmediate(p.gameObject);
         }
     }
 
@@ -178,9 +182,8 @@ public class Players : MonoBehaviour {
 	}
 	
 	public void CreatePlayerByI(int i) {
-		// This is integer division, so 3 players sit at 0, 120 and 240, while 7 players get
-		// 51-degree steps.
-		float angle = 360 / ps.Count;
+		// Float division, so 3 players sit at 0, 120 and 240, and 7 players get even steps too.
+		float angle = 360f / ps.Count;
 		float rotationAngle = i * angle;
 		Player p = ps[i];
 		p.transform.localRotation = Quaternion.Euler(new Vector3(p.transform.localRotation.x, rotationAngle, p.transform.localRotation.z));
@@ -353,7 +356,7 @@ public class Players : MonoBehaviour {
 		    ReorderPlayers();
 		}
 			
-		float angle = 360 / realPlayersNum;
+		float angle = 360f / realPlayersNum;
 		for (int i = 0; i < realPlayersNum; i++) {
 			float rotationAngle = i * angle;
 

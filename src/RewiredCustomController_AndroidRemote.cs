@@ -71,6 +71,10 @@ public class RewiredCustomController_AndroidRemote : MonoBehaviour {
 		initialized = true;
 	}
 
+	void OnDestroy() {
+		ReInput.InputSourceUpdateEvent -= OnInputSourceUpdate;
+	}
+
 	// Any code that modifies the controller should be in this method
 	private void OnInputSourceUpdate() {
 		GetSourceButtonValues();

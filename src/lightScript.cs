@@ -19,9 +19,8 @@ public class lightScript : MonoBehaviour
     {
         if (this.Impact)
         {
-            // At 60 fps this removes 60 × 49 × 0.0001 ≈ 0.29 per frame, about 24 frames to reach
-            // zero.
-            base.gameObject.GetComponent<Light>().intensity -= 1f / Time.deltaTime * this.Sqr * 0.0001f;
+            // This removes 49 × 0.36 ≈ 17.6 per second, about 0.4 s to reach zero at any frame rate.
+            base.gameObject.GetComponent<Light>().intensity -= Time.deltaTime * this.Sqr * 0.36f;
             if (base.gameObject.GetComponent<Light>().intensity <= 0f)
             {
                 UnityEngine.Object.Destroy(base.gameObject);

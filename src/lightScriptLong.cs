@@ -19,9 +19,8 @@ public class lightScriptLong : MonoBehaviour
     {
         if (this.Impact)
         {
-            // At 60 fps this removes 60 × 25 × 0.00005 = 0.075 per frame, about 67 frames to reach
-            // zero.
-            base.gameObject.GetComponent<Light>().intensity -= 1f / Time.deltaTime * this.Sqr * 5E-05f;
+            // This removes 25 × 0.18 = 4.5 per second, about 1.1 s to reach zero at any frame rate.
+            base.gameObject.GetComponent<Light>().intensity -= Time.deltaTime * this.Sqr * 0.18f;
             if (base.gameObject.GetComponent<Light>().intensity <= 0f)
             {
                 UnityEngine.Object.Destroy(base.gameObject);

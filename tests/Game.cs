@@ -57,14 +57,14 @@ public abstract class Game : IDisposable
         Until(() => UIController.Instance != null && UIController.Instance.current != null && Cur.screenID == ScreenID.MainMenu, 2);
     }
 
-    protected static void Until(Func<bool> done, double seconds, bool real = false)
+    protected static void Until(Func<bool> done, double seconds, bool real = false, float frame = 1 / 60f)
     {
         var clock = Stopwatch.StartNew();
         var end = Time.time + seconds;
         while (!done())
         {
             Assert.True(real ? clock.Elapsed.TotalSeconds < seconds : Time.time < end, "timed out");
-            EngineHost.Frame(1 / 60f);
+            EngineHost.Frame(frame);
             if (real) Thread.Sleep(5);
         }
     }

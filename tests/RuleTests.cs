@@ -26,6 +26,12 @@ public class RuleTests : Game
             for (int i = 0; i < n; i++)
                 Assert.Equal(i * (360 / n), ps[i].transform.localRotation.eulerAngles.y % 360, 2);
         }
+        // Replacing the computer players frees their templates and objects, however often.
+        var old = Ps.ps[0];
+        for (int i = 0; i < 10; i++) Ps.AddAI(true);
+        Assert.True(old == null);
+        Assert.Single(Ps.ps);
+        Assert.Equal(7, Ps.pfbsCopy.Count);
     }
 
     [Fact]
@@ -151,9 +157,10 @@ public class RuleTests : Game
         Start();
         GameObject flash = Root("Flash"), flashLong = Root("FlashLong");
         Assert.InRange(flash.GetComponent<Light>().intensity, 0.1f, 6.9f);
-        Until(() => flash == null, 0.5);
+        // At 30 fps the fades take as long as at 60.
+        Until(() => flash == null, 0.5, frame: 1 / 30f);
         Assert.True(flashLong != null);
-        Until(() => flashLong == null, 1);
+        Until(() => flashLong == null, 1, frame: 1 / 30f);
     }
 
     [Fact]
