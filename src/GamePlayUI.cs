@@ -38,7 +38,7 @@ public class GamePlayUI : MonoBehaviour
     }
 
     public PlayerUI CreatePlayerUI(Player p) {
-        Transform pUI = (Transform)Instantiate(playerUI);
+        Transform pUI = Instantiate(playerUI);
         PlayerUI ui = pUI.GetComponent<PlayerUI>();
         ui.transform.SetParent(playerUIsHolder, false);
         ui.p = p;

@@ -68,7 +68,7 @@ public class LobbyUI : MonoBehaviour {
 
 		for (int i=0; i<maxPlayers; i++) {
 
-			Transform slot = (Transform) Instantiate (slotUI);
+			Transform slot = Instantiate (slotUI);
 			slot.SetParent (slotsPanel, false);
 
 			SlotUI slotManager = slot.GetComponent<SlotUI>();
@@ -96,7 +96,7 @@ public class LobbyUI : MonoBehaviour {
 
 	public void DisconnectAllPlayers () {
 
-		((NativeComm.remote.RemoteHost) GlobalController.instance.RemoteHostInstance ()).disconnectAllClients ();
+		GlobalController.instance.RemoteHostInstance ().disconnectAllClients ();
 	}
 
 	IEnumerator ShowCannotStartLabel () {

@@ -143,7 +143,7 @@ public class MultiPlayerUI : MonoBehaviour {
 
 		// If not found, add
 
-		Transform newTransform = (Transform) Instantiate (playerRankUI);
+		Transform newTransform = Instantiate (playerRankUI);
 		newTransform.SetParent (rankingUI, false);
 
 		PlayerRankUI newPlayerRankUI = newTransform.GetComponent<PlayerRankUI> ();

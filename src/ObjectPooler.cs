@@ -48,7 +48,7 @@ public class ObjectPooler : MonoBehaviour
 
     private GameObject AddPoolObject(GameObject obj)
     {
-        GameObject instance = UnityEngine.Object.Instantiate<GameObject>(obj);
+        GameObject instance = Instantiate(obj);
         // An inactive copy counts as free, so copies return to the pool by being deactivated.
         instance.SetActive(false);
         instance.transform.SetParent(base.transform);

@@ -105,7 +105,7 @@ public class Players : MonoBehaviour {
 		if(ps.Count >= arena.maxPlayers){ 
 			
 			if(inputDeviceType == InputDeviceTypes.Device){
-			  ((NativeComm.remote.RemoteHost)GlobalController.instance.RemoteHostInstance()).disconnectClient(Int32.Parse(inputTypeId.Split('_')[1]));
+			  GlobalController.instance.RemoteHostInstance().disconnectClient(Int32.Parse(inputTypeId.Split('_')[1]));
 			}
 			
 			return; 

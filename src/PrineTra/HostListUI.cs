@@ -33,7 +33,7 @@ namespace PrineTra
             {
                 // hostButtonUI serves as a template; each copy is activated only after its info is
                 // set.
-                Transform host = Instantiate(hostButtonUI) as Transform;
+                Transform host = Instantiate(hostButtonUI);
                 host.SetParent(layoutUI,false);
                 host.GetComponent<HostButtonUI>().SetAppInfo(info);
                 host.gameObject.SetActive(true);
