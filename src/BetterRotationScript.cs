@@ -12,6 +12,6 @@ public class BetterRotationScript : MonoBehaviour
     {
         // Scaled by deltaTime so the speed holds at any frame rate: 120 gives one full turn every
         // 3 seconds.
-        base.transform.Rotate(Vector3.up, this.degreesPerSecond * Time.deltaTime);
+        transform.Rotate(Vector3.up, degreesPerSecond * Time.deltaTime);
     }
 }

@@ -6,7 +6,7 @@ public class ObjectPooler : MonoBehaviour
 {
     public static ObjectPooler Instance;
 
-    public ObjectPooler.ObjData[] objsData;
+    public ObjData[] objsData;
 
     [HideInInspector]
     public Dictionary<string, List<GameObject>> pooledObjs;
@@ -15,26 +15,26 @@ public class ObjectPooler : MonoBehaviour
     {
         // Set in Awake, but pools are built only in Start, so requests made before this Start find
         // no pools.
-        ObjectPooler.Instance = this;
+        Instance = this;
     }
 
     private void Start()
     {
-        this.InitPoolObjects();
+        InitPoolObjects();
     }
 
     private void InitPoolObjects()
     {
-        this.pooledObjs = new Dictionary<string, List<GameObject>>();
-        foreach (ObjectPooler.ObjData data in this.objsData)
+        pooledObjs = new Dictionary<string, List<GameObject>>();
+        foreach (ObjData data in objsData)
         {
-            this.AddPoolObjects(data.obj, data.amount);
+            AddPoolObjects(data.obj, data.amount);
         }
     }
 
-    private ObjectPooler.ObjData GetObjDataByObjectName(string name)
+    private ObjData GetObjDataByObjectName(string name)
     {
-        foreach (ObjectPooler.ObjData data in this.objsData)
+        foreach (ObjData data in objsData)
         {
             // Pools are keyed by prefab name; entries sharing a name share one list, and the first
             // entry's willGrow applies.
@@ -43,7 +43,7 @@ public class ObjectPooler : MonoBehaviour
                 return data;
             }
         }
-        return default(ObjectPooler.ObjData);
+        return default(ObjData);
     }
 
     private GameObject AddPoolObject(GameObject obj)
@@ -51,12 +51,12 @@ public class ObjectPooler : MonoBehaviour
         GameObject instance = Instantiate(obj);
         // An inactive copy counts as free, so copies return to the pool by being deactivated.
         instance.SetActive(false);
-        instance.transform.SetParent(base.transform);
-        if (!this.pooledObjs.ContainsKey(obj.name))
+        instance.transform.SetParent(transform);
+        if (!pooledObjs.ContainsKey(obj.name))
         {
-            this.pooledObjs.Add(obj.name, new List<GameObject>());
+            pooledObjs.Add(obj.name, new List<GameObject>());
         }
-        this.pooledObjs[obj.name].Add(instance);
+        pooledObjs[obj.name].Add(instance);
         return instance;
     }
 
@@ -65,18 +65,18 @@ public class ObjectPooler : MonoBehaviour
         GameObject[] instances = new GameObject[amount];
         for (int i = 0; i < amount; i++)
         {
-            instances[i] = this.AddPoolObject(obj);
+            instances[i] = AddPoolObject(obj);
         }
         return instances;
     }
 
     private GameObject GetPooledObjectByName(string name)
     {
-        if (!this.pooledObjs.ContainsKey(name))
+        if (!pooledObjs.ContainsKey(name))
         {
             return null;
         }
-        List<GameObject> pool = this.pooledObjs[name];
+        List<GameObject> pool = pooledObjs[name];
         foreach (GameObject pooled in pool)
         {
             if (!pooled.activeInHierarchy)
@@ -84,18 +84,18 @@ public class ObjectPooler : MonoBehaviour
                 return pooled;
             }
         }
-        ObjectPooler.ObjData data = this.GetObjDataByObjectName(name);
+        ObjData data = GetObjDataByObjectName(name);
         if (data.willGrow)
         {
             // Grows by one copy per request; it stays inactive until the caller activates it.
-            return this.AddPoolObject(data.obj);
+            return AddPoolObject(data.obj);
         }
         return null;
     }
 
     public void ActivateObjectByNameAtPosition(string name, Vector3 pos)
     {
-        GameObject pooled = this.GetPooledObjectByName(name);
+        GameObject pooled = GetPooledObjectByName(name);
         // Null when the name has no pool, or every copy is in use and growth is off; the request
         // is dropped.
         if (pooled == null)

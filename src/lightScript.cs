@@ -9,21 +9,21 @@ public class lightScript : MonoBehaviour
 
     private void Start()
     {
-        this.Impact = true;
-        base.gameObject.GetComponent<Light>().intensity = 7f;
+        Impact = true;
+        gameObject.GetComponent<Light>().intensity = 7f;
         // Intensity squared with its sign kept: 7 gives 49.
-        this.Sqr = base.gameObject.GetComponent<Light>().intensity * base.gameObject.GetComponent<Light>().intensity * ((base.gameObject.GetComponent<Light>().intensity >= 0f) ? 1f : -1f);
+        Sqr = gameObject.GetComponent<Light>().intensity * gameObject.GetComponent<Light>().intensity * ((gameObject.GetComponent<Light>().intensity >= 0f) ? 1f : -1f);
     }
 
     private void Update()
     {
-        if (this.Impact)
+        if (Impact)
         {
             // This removes 49 × 0.36 ≈ 17.6 per second, about 0.4 s to reach zero at any frame rate.
-            base.gameObject.GetComponent<Light>().intensity -= Time.deltaTime * this.Sqr * 0.36f;
-            if (base.gameObject.GetComponent<Light>().intensity <= 0f)
+            gameObject.GetComponent<Light>().intensity -= Time.deltaTime * Sqr * 0.36f;
+            if (gameObject.GetComponent<Light>().intensity <= 0f)
             {
-                UnityEngine.Object.Destroy(base.gameObject);
+                Destroy(gameObject);
             }
         }
     }
