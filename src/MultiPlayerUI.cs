@@ -102,22 +102,22 @@ public class MultiPlayerUI : MonoBehaviour {
 
 		while (players.Count > 0) {
 
-			Player temp = null;
+			Player highest = null;
 
 			foreach (Player player in players) {
 
 				// Selection sort, highest points first; on equal points the player who gained more
 				// this round ranks higher. Ties on both keep the earlier player.
-				if (temp == null)
-					temp = player;
-				else if (player.points > temp.points)
-					temp = player;
-				else if (player.points == temp.points && GetPlayerRankUI (player).GetNewPoints () > GetPlayerRankUI (temp).GetNewPoints ())
-					temp = player;
+				if (highest == null)
+					highest = player;
+				else if (player.points > highest.points)
+					highest = player;
+				else if (player.points == highest.points && GetPlayerRankUI (player).GetNewPoints () > GetPlayerRankUI (highest).GetNewPoints ())
+					highest = player;
 			}
 
-			orderedList.Add (temp);
-			players.Remove (temp);
+			orderedList.Add (highest);
+			players.Remove (highest);
 		}
 
 		foreach (Player player in orderedList) {

@@ -60,24 +60,24 @@ public class Player : MonoBehaviour
 
 	void OnEnable ()
 	{
-		InIt ();
+		Init ();
 	}
 
-	bool isInIt;
+	bool isInit;
 
 	/// <summary>
 	/// Guarded so OnEnable and Activate can both call it while only one PlayerUI is ever created.
 	/// </summary>
-	void InIt()
+	void Init()
 	{
-		if (isInIt)
+		if (isInit)
 			return;
 
 		animator = model.GetComponent<Animator>();
 		audioSource = GetComponent<AudioSource>();
 		pUI = UIController.Instance.GetComponentInChildren<GamePlayUI> ().CreatePlayerUI (this);
 
-		isInIt = true;
+		isInit = true;
 	}
 
 	bool isTouchDown;
@@ -219,7 +219,7 @@ public class Player : MonoBehaviour
 
 	public void Activate()
 	{
-		InIt ();
+		Init ();
 		transform.gameObject.SetActive(true);
 		pUI.gameObject.SetActive(true);
 		SetAnimState("Appear");
@@ -282,7 +282,7 @@ public class Player : MonoBehaviour
 
 	public void Deactivate(bool placeToCoffin)
 	{
-		if (!isInIt)
+		if (!isInit)
 			return;
 				
 		SetAnimState("Reset");

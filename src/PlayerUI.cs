@@ -151,16 +151,16 @@ public class PlayerUI : MonoBehaviour
     }
 
     /// <summary>
-    /// With only set, just the screen position is updated. Colour, device icon and hearts are
+    /// With positionOnly set, just the screen position is updated. Colour, device icon and hearts are
     /// refreshed only on the full call.
     /// </summary>
-    public void AttachToPlayer(bool only = false) {
+    public void AttachToPlayer(bool positionOnly = false) {
         Vector3 newPos = offset;
         newPos += p.uiHolder.position;
         // Always keep transform above 2d object
         rectTransform.position = RectTransformUtility.WorldToScreenPoint(Camera.main, newPos);
 
-        if (only) {
+        if (positionOnly) {
             return;
         }
 

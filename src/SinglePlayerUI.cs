@@ -24,7 +24,7 @@ public class SinglePlayerUI : MonoBehaviour
     }
 
     public void Reset() {
-        // Play is shown first; UpdateUI may hide it on game over, and ShowLooser or ShowWinner may
+        // Play is shown first; UpdateUI may hide it on game over, and ShowLoser or ShowWinner may
         // swap in another button, so this order matters.
         ShowButton(playBtn);
 
@@ -38,7 +38,7 @@ public class SinglePlayerUI : MonoBehaviour
                 AudioController.Instance.PlayPositiveCrowd();
             }
         } else {
-            ShowLooser(nameIDE);
+            ShowLoser(nameIDE);
             AudioController.Instance.PlayNegativeCrowd();
         }
     }
@@ -50,7 +50,7 @@ public class SinglePlayerUI : MonoBehaviour
         btn.gameObject.SetActive(true);
     }
 
-    void ShowLooser(string nameIDE) {
+    void ShowLoser(string nameIDE) {
         coffin.gameObject.SetActive(true);
         coffin.PlaceBody(nameIDE);
         ShowButton(restartBtn);
